@@ -48,10 +48,6 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
             return GetMessageCountFromFolder(KnownFolderTypes.Inbox, false);
         }
 
-        /// <summary>
-        /// With includeSubfolders, each listed subfolder is counted again with its own subfolders,
-        /// so nested folders below the first level are counted more than once.
-        /// </summary>
         private int GetMessageCountFromFolder(KnownFolderTypes folderType, bool includeSubfolders)
         {
             var count = 0;
@@ -70,7 +66,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
 
             GetAllSubfoldersFromFolder(folderType, true).ToList().ForEach(f =>
             {
-                count += GetMessageCountFromFolder(f.Uri, true);
+                count += GetMessageCountFromFolder(f.Uri, false);
             });
 
             return count;
@@ -178,7 +174,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
 
             GetAllSubfoldersFromFolder(uri, true).ToList().ForEach(f =>
             {
-                count += GetMessageCountFromFolder(f.Uri, true);
+                count += GetMessageCountFromFolder(f.Uri, false);
             });
 
             return count;
@@ -400,26 +396,19 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
             return GetMailObjectsFromMailMessageInfos(messageInfoCollection);
         }
 
-        /// <summary>
-        /// Unlike the date-filtered variants, this compares the raw Message-ID (with brackets and
-        /// domain) against filterUids.
-        /// </summary>
         private IEnumerable<ExchangeMessageInfo> GetMailMessageInfosFromFolder(KnownFolderTypes folderType, IEnumerable<string> filterUids)
         {
             var messageInfoCollection = _service.ListMessages(folderType.ToString());
 
-            foreach (var message in messageInfoCollection.Where(message => !filterUids.Contains(message.MessageId.ToString())))
+            foreach (var message in messageInfoCollection.Where(message => !filterUids.Contains(GetMessageIdAsUuid(message.MessageId))))
             {
                 yield return message;
             }
         }
 
-        /// <summary>
-        /// filterUids is not applied here, so GetMails returns every message in every folder.
-        /// </summary>
         public IEnumerable<MailInfo> GetMailsFromFolder(string folderUri, IEnumerable<string> filterUids)
         {
-            var messageInfoCollection = _service.ListMessages(folderUri);
+            var messageInfoCollection = _service.ListMessages(folderUri).Where(message => !filterUids.Contains(GetMessageIdAsUuid(message.MessageId)));
             return GetMailObjectsFromMailMessageInfos(messageInfoCollection).ToList();
         }
 
