@@ -7,9 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
-using Aspose.Email.Calendar;
-using Aspose.Email.Clients.Exchange;
-using Aspose.Email.Mapi;
 using Aspose.Email.Mime;
 
 namespace Aspose.Email
