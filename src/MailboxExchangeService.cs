@@ -126,8 +126,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
         }
 
         /// <summary>
-        /// The path is split on '/', but only the single names are matched, not their nesting; see
-        /// SearchFolderByPath.
+        /// The path is split on '/' and its names are matched by nesting; see SearchFolderByPath.
         /// </summary>
         private ExchangeFolderInfo SearchNamedFolder(string folderPath)
         {
@@ -137,7 +136,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
                 throw new ArgumentNullException(folderPath);
             }
 
-            var path = folderPath.Split('/');
+            var path = folderPath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             var RootFolderInfo = _service.GetFolderInfo(KnownFolderTypes.Root.ToString());
 
             if (RootFolderInfo == null)
@@ -181,25 +180,33 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
         }
 
         /// <summary>
-        /// Returns the first folder anywhere in the mailbox whose display name equals any path
-        /// segment, trying segments from left to right. For "Projects/2020" a folder named
-        /// "Projects" wins over "2020". Matching is ordinal and case-sensitive.
+        /// Finds the first folder anywhere in the mailbox named like the first path segment, then
+        /// each further segment among the child folders of the one before. For "Projects/2020" the
+        /// folder "2020" below "Projects" is returned. Matching is ordinal and case-sensitive.
         /// </summary>
         ExchangeFolderInfo SearchFolderByPath(string[] path)
         {
             var allfolders = GetAllFolders();
+            ExchangeFolderInfo parent = null;
 
             foreach (var name in path)
             {
-                foreach (var folder in allfolders)
+                ExchangeFolderInfo match = null;
+                foreach (var folder in parent == null ? allfolders : _service.ListSubFolders(parent))
                 {
                     if (folder.DisplayName.Equals(name))
                     {
-                        return folder;
+                        match = folder;
+                        break;
                     }
                 }
+                if (match == null)
+                {
+                    return null;
+                }
+                parent = match;
             }
-            return null;
+            return parent;
         }
 
         private IEnumerable<ExchangeFolderInfo> GetAllFolders()
@@ -257,7 +264,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
 
         static string GetMessageIdAsUuid(string messageId)
         {
-            messageId = messageId.Replace("<", "").Replace(">", "");
+            messageId = (messageId ?? string.Empty).Replace("<", "").Replace(">", "");
             return messageId.Split('@').First();
         }
 
