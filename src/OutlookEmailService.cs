@@ -227,9 +227,8 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.VelroRia
                             avHtml.LinkedResources.Add(linkedFooterImage);
                             message.AddAlternateView(avHtml);
 
-                            // Null or empty addresses are skipped; the earlier check already ruled
-                            // out a null list.
-                            foreach (var addr in ((receivers ?? new List<string>()).Where(addr => !string.IsNullOrEmpty(addr))))
+                            // Null or empty addresses are skipped.
+                            foreach (var addr in receivers.Where(addr => !string.IsNullOrEmpty(addr)))
                             {
                                 message.To.Add(addr);
                             }
